@@ -460,7 +460,7 @@ namespace BrineRex
         private void BrineRex_Load(object sender, EventArgs e)
         {
             String fullApplicationPath = Application.ExecutablePath;
-            int li = fullApplicationPath.LastIndexOf("\\");
+            int li = fullApplicationPath.LastIndexOf(Path.DirectorySeparatorChar);
             this.confFile = fullApplicationPath.Substring(0, li) + "\\BrineRex.cfg";
             String extraConfigFile = fullApplicationPath.Substring(0, li) + "\\extraConfig.cfg";
             cform = new config(this); //read config file
