@@ -38,6 +38,7 @@ namespace BrineRex
             this.exitToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.notifyIcon1 = new System.Windows.Forms.NotifyIcon(this.components);
             this.fSW1 = new System.IO.FileSystemWatcher();
+            this.button1 = new System.Windows.Forms.Button();
             this.contextMenuStrip1.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.fSW1)).BeginInit();
             this.SuspendLayout();
@@ -79,11 +80,22 @@ namespace BrineRex
             this.fSW1.SynchronizingObject = this;
             this.fSW1.Created += new System.IO.FileSystemEventHandler(this.fSW1_Created);
             // 
+            // button1
+            // 
+            this.button1.Location = new System.Drawing.Point(12, 12);
+            this.button1.Name = "button1";
+            this.button1.Size = new System.Drawing.Size(75, 23);
+            this.button1.TabIndex = 0;
+            this.button1.Text = "button1";
+            this.button1.UseVisualStyleBackColor = true;
+            this.button1.Click += new System.EventHandler(this.button1_Click);
+            // 
             // BrineRex
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(518, 261);
+            this.Controls.Add(this.button1);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
             this.Name = "BrineRex";
             this.Text = "BrineRex";
@@ -101,5 +113,6 @@ namespace BrineRex
         private System.Windows.Forms.ToolStripMenuItem exitToolStripMenuItem;
         private System.Windows.Forms.NotifyIcon notifyIcon1;
         private System.IO.FileSystemWatcher fSW1;
+        private System.Windows.Forms.Button button1;
     }
 }

@@ -455,6 +455,10 @@ namespace BrineRex
             {
                 this.cform.writeConfigFile(this.confFile);
             }
+            else
+            {
+                this.setConfigVals();
+            }
         }
 
         private void BrineRex_Load(object sender, EventArgs e)
@@ -654,11 +658,6 @@ namespace BrineRex
                 }
                 else
                 {
-                    if (doc2Process.Count() > 0)
-                    {
-                        File.Delete(doc2Process[0]);
-                        doc2Process.RemoveAt(0);
-                    }
                     checkDocTimer.Enabled = true;
                 }
             }

@@ -58,6 +58,10 @@ namespace BrineRex
         {
             try
             {
+                if (_serialPort.IsOpen)
+                {
+                    _serialPort.Close();
+                }
                 return true;
 
             }
