@@ -468,11 +468,11 @@ namespace BrineRex
             this.confFile = fullApplicationPath.Substring(0, li) + "\\BrineRex.cfg";
             String extraConfigFile = fullApplicationPath.Substring(0, li) + "\\extraConfig.cfg";
             cform = new config(this); //read config file
+            this.readExtraConfig(extraConfigFile);
             if (cform.readConfigFile(this.confFile))
             {
                 this.setConfigVals();
             }
-            this.readExtraConfig(extraConfigFile);
 
             this.fSW1.Filter = this.fileWatcherFilter;
             this.licenseFile = fullApplicationPath.Substring(0, li) + "\\BrineRex.lic";
@@ -519,8 +519,9 @@ namespace BrineRex
         {
             this.cform.readConfigFile(this.confFile);
             addToIgnoreList();
-            this.fSW1.Path = this.cform.inFolder;
+            // Mono's watcher takes the filter when the path is set, so the filter goes first.
             this.fSW1.Filter = fileWatcherFilter;
+            this.fSW1.Path = this.cform.inFolder;
             this.aSer.portName = this.cform.compPort;
             bool resultSer = aSer.InitPort();
             if (!resultSer)
