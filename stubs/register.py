@@ -53,9 +53,8 @@ class Register:
 def serve(port_path, journal_path, serial_number):
     master, slave = pty.openpty()
     tty.setraw(slave)
-    if os.path.lexists(port_path):
-        os.remove(port_path)
-    os.symlink(os.ttyname(slave), port_path)
+    os.symlink(os.ttyname(slave), port_path + ".new")
+    os.replace(port_path + ".new", port_path)
     register = Register(serial_number)
     body, in_frame, last_reply = bytearray(), False, None
     try:
