@@ -553,6 +553,7 @@ namespace BrineRex
 
             ASCIIEncoding aE = new ASCIIEncoding();
             string lStr = "3/S/ΠΑΤΑΤΕΣ" + this.saleCounter.ToString().Trim() + "/12345/2/1/1/6/";
+            renbebexCommandLines.Add(lStr);
             aSer.serNoRequested = false;
             aSer.dataPacket = lStr;
             aSer.sendDataToECR();
