@@ -1,5 +1,5 @@
 using System;
-using System.Runtime.InteropServices;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using BrineRex;
@@ -34,34 +34,16 @@ public class EcrSerialTests
     [Fact]
     public void ReplyFailingItsChecksumIsAnsweredWithNak()
     {
-        // A pseudo-terminal of the test's own plays the register, sending a frame with wrong digits.
-        int register = posix_openpt(0x102); // O_RDWR | O_NOCTTY
-        Assert.True(grantpt(register) == 0 && unlockpt(register) == 0);
-        ecrSerial ecr = new ecrSerial { portName = Marshal.PtrToStringAnsi(ptsname(register)), dataArr = new byte[2048] };
-        try
+        using (Pty register = new Pty())
         {
+            ecrSerial ecr = new ecrSerial { portName = register.Path, dataArr = new byte[2048] };
             Assert.True(ecr.InitPort());
-            byte[] frame = Encoding.ASCII.GetBytes("\u000200/00/00/99\u0003");
-            write(register, frame, (IntPtr)frame.Length);
+            register.Write(Encoding.ASCII.GetBytes("\u000200/00/00/99\u0003"));
 
             Assert.False(ecr.readDataFromSerial(1000));
             Thread.Sleep(100);
-            byte[] answer = new byte[64];
-            int count = read(register, answer, (IntPtr)answer.Length);
-            Assert.Equal(ecr.NAK[0], answer[count - 1]);
-        }
-        finally
-        {
+            Assert.Equal(ecr.NAK[0], register.Read().Last());
             ecr.closePort();
-            close(register);
         }
     }
-
-    [DllImport("libc")] private static extern int posix_openpt(int flags);
-    [DllImport("libc")] private static extern int grantpt(int fd);
-    [DllImport("libc")] private static extern int unlockpt(int fd);
-    [DllImport("libc")] private static extern IntPtr ptsname(int fd);
-    [DllImport("libc")] private static extern IntPtr write(int fd, byte[] buffer, IntPtr count);
-    [DllImport("libc")] private static extern int read(int fd, byte[] buffer, IntPtr count);
-    [DllImport("libc")] private static extern int close(int fd);
 }

@@ -248,8 +248,9 @@ namespace IxteVo
                 do
                 {
                     // Replaces inData, so anything read before the handshake is dropped and the
-                    // reply starts from the data read here.
-                    inData = serialPort.ReadExisting();
+                    // reply starts from the data read here. Mono's ReadExisting waits out the read
+                    // timeout and throws when nothing is waiting, so it is asked only when bytes are.
+                    inData = serialPort.BytesToRead > 0 ? serialPort.ReadExisting() : "";
                     foreach (var x in inData)
                     {
                         if ((byte)x == 0x06)
