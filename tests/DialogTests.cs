@@ -30,7 +30,7 @@ public class DialogTests
                 });
                 Driver.Member<ToolStripMenuItem>(driver.Form, "generalSetingsToolStripMenuItem").PerformClick();
                 File.WriteAllLines(later, new[] { "SL/ΓΑΛΑ/12346/1/1/1/6" });
-                driver.PumpUntil(() => driver.Journal.Length == 1);
+                driver.PumpUntil(() => driver.Journal.Length == 1 && driver.Form.aSer.state == 0);
             });
 
             string[] fileValues = { UsbPort, "115200", "24", "13", "6", "17", driver.InFolder, "UTF-8" };
@@ -61,7 +61,7 @@ public class DialogTests
                 });
                 Driver.Member<ToolStripMenuItem>(driver.Form, "generalSetingsToolStripMenuItem").PerformClick();
                 File.WriteAllLines(later, new[] { "SL/ΓΑΛΑ/12346/1/1/1/6" });
-                driver.PumpUntil(() => driver.Journal.Length == 1);
+                driver.PumpUntil(() => driver.Journal.Length == 1 && driver.Form.aSer.state == 0);
             });
 
             Assert.Empty(shown);

@@ -133,7 +133,10 @@ namespace BrineRex
 
              bool dRead = false;
 
-             byte[] indata = Encoding.ASCII.GetBytes(_serialPort.ReadExisting());
+             // Mono's ReadExisting waits out the read timeout and throws when nothing is waiting,
+             // as for a second handler after InitPort has run again, so it is asked only when
+             // bytes are.
+             byte[] indata = Encoding.ASCII.GetBytes(_serialPort.BytesToRead > 0 ? _serialPort.ReadExisting() : "");
 
              if (indata.Length > 0)
              {
