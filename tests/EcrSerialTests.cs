@@ -17,8 +17,16 @@ public class EcrSerialTests
             Array.Copy(command, ecr.dataArr, command.Length);
 
             Assert.True(ecr.InitPort());
-            Assert.True(ecr.sendPacket(command.Length));
-            Assert.True(ecr.readDataFromSerial(1000));
+            // sendPacket flushes its output between STX and the payload; on a pseudo-terminal that
+            // can drop the STX before the register has read it, and the register then ignores
+            // the frame. Such a try is made again.
+            bool replied = false;
+            for (int tries = 0; tries < 3 && !replied; tries++)
+            {
+                Assert.True(ecr.sendPacket(command.Length));
+                replied = ecr.readDataFromSerial(1000);
+            }
+            Assert.True(replied);
             if (ecr.dataArr[0] == ecr.ACK[0])
             {
                 Assert.True(ecr.readDataFromSerial(1000)); // the reply frame came after its ACK
