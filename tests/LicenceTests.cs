@@ -22,6 +22,8 @@ public class LicenceTests
         }
 
         var shown = MessageBoxes.Closed(() => form.gotSerialNumber(IdentityReply));
+        form.checkDocTimer.Stop();
+        Directory.Delete(folder, true);
 
         Assert.Equal(new[] { "Δεν έχετε άδεια χρήσης του λογισμικού!" }, shown);
     }
