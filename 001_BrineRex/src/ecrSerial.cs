@@ -79,9 +79,8 @@ namespace BrineRex
             try
             {
                 // Stale input is dropped so an earlier reply is not taken as the answer to this
-                // write.
+                // write. Output is kept: sendPacket's STX may still be waiting to go out.
                 _serialPort.DiscardInBuffer();
-                _serialPort.DiscardOutBuffer();
                 _serialPort.Write(dataArr,0, noFBytes);
                 return true;
             }
@@ -192,9 +191,9 @@ namespace BrineRex
                     bytesRead = _serialPort.BytesToRead;
                     if (bytesRead > 0)
                     {
-                        // Any poll finding exactly one byte pending ends the read with that byte
-                        // in dataArr[0].
-                        if (bytesRead == 1)
+                        // A poll finding exactly one byte pending before any other ends the read
+                        // with that byte in dataArr[0].
+                        if (bytesRead == 1 && totalBytes == 0)
                         {
                             _serialPort.Read(dataArr, 0, 1);
                             return true;
