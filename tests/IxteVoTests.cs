@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Text;
+using System.Threading;
 using IxteVo;
 using Xunit;
 
@@ -62,6 +64,67 @@ public class IxteVoTests
             Assert.True(register.deviceNotResponding);
             Assert.Equal(new[] { "Η συσκευή δεν ανταποκρίνεται." }, shown);
         }
+    }
+
+    [Fact]
+    public void ReplyThatNeverEndsMarksTheRegisterNotResponding()
+    {
+        using (Pty register = new Pty())
+        {
+            comFuncs com = new comFuncs();
+            Answering(register, "00/00/00/73");
+            Thread sending = new Thread(() =>
+            {
+                com.openCom(register.Path, 115200);
+                com.packet = "3/S/ΓΑΛΑ/12346/1/1/1/6";
+                com.sendPacket(false);
+            });
+            sending.IsBackground = true;
+            sending.SetApartmentState(ApartmentState.STA);
+            sending.Start();
+
+            Assert.True(sending.Join(40000));
+            Assert.True(com.deviceNotResponding);
+            Assert.False(com.errorFlagRaised);
+        }
+    }
+
+    [Fact]
+    public void ErrorCodeEndingInALetterIsShownAndRaisesTheFlag()
+    {
+        using (Pty register = new Pty())
+        {
+            comFuncs com = new comFuncs();
+            bool flag = false;
+            Answering(register, "0A/00/00/52\u0003");
+
+            var shown = MessageBoxes.Closed(() =>
+            {
+                com.openCom(register.Path, 115200);
+                com.packet = "3/S/ΓΑΛΑ/12346/1/1/1/6";
+                com.sendPacket(false);
+                flag = com.errorFlagRaised;
+                com.closeCom();
+            });
+
+            Assert.True(flag);
+            Assert.Equal(new[] { "Λάθος αρίθμηση χειριστή." }, shown);
+        }
+    }
+
+    /// <summary>Plays the register on a thread of its own: acknowledges the enquiry, and once the
+    /// command's ETX has come, writes ACK and reply.</summary>
+    private static void Answering(Pty register, string reply)
+    {
+        Thread answering = new Thread(() =>
+        {
+            for (int reads = 0; reads < 10 && !register.Read().Contains((byte)0x05); reads++) { }
+            register.Write(new byte[] { 0x06 });
+            for (int reads = 0; reads < 10 && !register.Read().Contains((byte)0x03); reads++) { }
+            register.Write(Encoding.ASCII.GetBytes("\u0006\u0002" + reply));
+        });
+        answering.IsBackground = true;
+        answering.Start();
     }
 
     [Fact]

@@ -33,8 +33,8 @@ namespace IxteVo
         public string[] line { get; set; }
 
         /// <summary>
-        /// Once set by waitForAck it is never cleared here, so after one timeout every later send
-        /// skips the device and shows the not-responding message.
+        /// Once set by waitForAck or receivePacket it is never cleared here, so after one timeout
+        /// every later send skips the device and shows the not-responding message.
         /// </summary>
         public Boolean deviceNotResponding = false;
 
@@ -145,14 +145,16 @@ namespace IxteVo
             Boolean crcFlag = false;
             Boolean ackReceived = false;
             string readed = "";
+            int tries = 0;
             try
             {
                 do
                 {
                     System.Threading.Thread.Sleep(10);
                     // inData is appended to, not replaced, so bytes left by waitForAck stay part
-                    // of the reply being parsed.
-                    inData += serialPort.ReadExisting();
+                    // of the reply being parsed. As in waitForAck, ReadExisting is asked only when
+                    // bytes are waiting.
+                    inData += serialPort.BytesToRead > 0 ? serialPort.ReadExisting() : "";
                     Application.DoEvents();
 
                     // The whole of inData is rescanned on every pass, so readed can hold the same
@@ -187,6 +189,14 @@ namespace IxteVo
 
                     func = null;
                     Application.DoEvents();
+                    // A reply whose ETX never comes is given up after 2000 passes, about twenty
+                    // seconds, and is not decoded.
+                    tries += 1;
+                    if (tries > 2000)
+                    {
+                        deviceNotResponding = true;
+                        throw new TimeoutException();
+                    }
                 }
                 while ((ackReceived == true) & (crcFlag == false));
 
@@ -294,8 +304,7 @@ namespace IxteVo
                     if (l >= 3)
                         line[0] = line[0].Remove(0, l - 2);
 
-                   // The codes are compared as text, so a one-character value such as "A" matches
-                   // only when field 0 has just one character.
+                   // The codes are compared as two-character text.
                    switch (line[0])
                     {
                         case "01":
@@ -334,23 +343,23 @@ namespace IxteVo
                             errorFlagRaised = true;
                             MessageBox.Show("Κωδικός Φ.Π.Α. εκτός ορίων.");
                             break;
-                       case "A":
+                       case "0A":
                             errorFlagRaised = true;
                             MessageBox.Show("Λάθος αρίθμηση χειριστή.");
                             break;
-                        case "C":
+                        case "0C":
                             errorFlagRaised = true;
                             MessageBox.Show("Λάθος αρίθμηση πώλησης.");
                             break;
-                        case "D":
+                        case "0D":
                             errorFlagRaised = true;
                             MessageBox.Show("Αναζήτηση Φ.Μ. εκτός ορίων.");
                             break;
-                        case "E":
+                        case "0E":
                             errorFlagRaised = true;
                             MessageBox.Show("Σφάλμα Φ.Μ.");
                             break;
-                        case "F":
+                        case "0F":
                             errorFlagRaised = true;
                             MessageBox.Show("CMDERR_PRNTYPE");
                             break;
