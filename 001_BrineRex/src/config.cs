@@ -305,6 +305,7 @@ namespace BrineRex
         /// <returns></returns>
         public bool readConfigFile(string cFile)
         {
+            StreamReader sR = null;
             try
             {
                 //file exists
@@ -312,9 +313,9 @@ namespace BrineRex
                 {
                     // The file holds eight lines in order: port, baud rate, VAT A to D, input
                     // folder, encoding, matching writeConfigFile. A missing line makes ReadLine
-                    // return null and Trim throw. The catch then reports failure, but values read
-                    // before it stay assigned.
-                    StreamReader sR = new StreamReader(cFile);
+                    // return null and Trim throw. The catch then closes the file and reports failure,
+                    // but values read before it stay assigned.
+                    sR = new StreamReader(cFile);
                     compPort = sR.ReadLine().Trim();
                     baudRate=sR.ReadLine().Trim();
                     // Parsed with the current culture, as writeConfigFile formats them, so the
@@ -337,6 +338,7 @@ namespace BrineRex
             }
             catch
             {
+                sR?.Dispose();
                 MessageBox.Show("Πρόβλημα με το αρχείο ρυθμίσεων");
                 return false;
             }
