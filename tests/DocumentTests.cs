@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using Xunit;
 
 public class DocumentTests
@@ -16,7 +17,7 @@ public class DocumentTests
             var shown = MessageBoxes.Closed(() =>
             {
                 driver.Start();
-                driver.PumpUntil(() => driver.Journal.Length == 3);
+                driver.PumpUntil(() => driver.Journal.Length == 3 && !File.Exists(document));
             });
 
             Assert.Empty(shown);
@@ -44,6 +45,36 @@ public class DocumentTests
             Assert.Empty(shown);
             Assert.Contains(File.ReadAllText(driver.JournalFile), new[] { a + b, b + a });
             Assert.Empty(Directory.GetFiles(driver.InFolder));
+        }
+    }
+
+    [Fact]
+    public void EmptyDocumentsAndOneLockedPastTheReadRetriesLeaveTheQueueGoing()
+    {
+        using (Driver driver = new Driver())
+        {
+            File.WriteAllText(Path.Combine(driver.InFolder, "empty.txt"), "");
+            File.WriteAllLines(Path.Combine(driver.InFolder, "blank.txt"), new[] { "", " " });
+            string locked = Path.Combine(driver.InFolder, "locked.txt");
+            File.WriteAllLines(locked, new[] { "SL/ΓΑΛΑ/12346/1/1/1/6", "CR/1/1/0" });
+            string later = Path.Combine(driver.InFolder, "later.txt");
+
+            var shown = MessageBoxes.Closed(() =>
+            {
+                // The reader gives up after about ten seconds of tries.
+                using (new FileStream(locked, FileMode.Open, FileAccess.Read, FileShare.None))
+                {
+                    driver.Start();
+                    Thread.Sleep(11000);
+                }
+                driver.PumpUntil(() => driver.Journal.Length == 2);
+                File.WriteAllLines(later, new[] { "SL/ΨΩΜΙ/12345/1/1/1/6" });
+                driver.PumpUntil(() => driver.Journal.Length == 3 && !File.Exists(later));
+            });
+
+            Assert.Empty(shown);
+            Assert.Equal(new[] { "3/S/ΓΑΛΑ/12346/1/1/1/6/", "5/1/1/0////", "3/S/ΨΩΜΙ/12345/1/1/1/6/" }, driver.Journal);
+            Assert.False(File.Exists(locked));
         }
     }
 

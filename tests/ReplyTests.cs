@@ -1,4 +1,8 @@
+using System;
 using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
 using Xunit;
 
 public class ReplyTests
@@ -14,7 +18,7 @@ public class ReplyTests
             var shown = MessageBoxes.Closed(() =>
             {
                 driver.Start();
-                driver.PumpUntil(() => !File.Exists(document));
+                driver.PumpUntil(() => driver.Form.aSer.state == 1); // the first line's enquiry is out
                 driver.Form.dataFinished("1A/00/00/");
                 driver.PumpUntil(() => driver.Journal.Length == 2);
             });
@@ -31,7 +35,8 @@ public class ReplyTests
     {
         using (Driver driver = new Driver())
         {
-            File.WriteAllLines(Path.Combine(driver.InFolder, "doc.txt"), new[] { line });
+            string document = Path.Combine(driver.InFolder, "doc.txt");
+            File.WriteAllLines(document, new[] { line });
 
             var shown = MessageBoxes.Closed(() =>
             {
@@ -40,6 +45,77 @@ public class ReplyTests
             });
 
             Assert.Equal(new[] { message }, shown);
+            Assert.True(File.Exists(document)); // its line was refused, so the document stays
         }
+    }
+
+    [Fact]
+    public void RegisterRefusingEveryEnquiryIsReportedAfterTenRetries()
+    {
+        using (Pty register = new Pty())
+        {
+            BrineRex.BrineRex form = new BrineRex.BrineRex();
+            form.aSer.portName = register.Path;
+
+            var shown = MessageBoxes.Closed(() =>
+            {
+                Assert.True(form.aSer.InitPort());
+                form.aSer.dataPacket = "3/S/ΓΑΛΑ/12346/1/1/1/6/";
+                form.aSer.sendDataToECR();
+                Assert.Equal(form.aSer.ENQ, register.Read());
+                for (int refused = 1; refused <= 11; refused++)
+                {
+                    Assert.Equal(form.aSer.ENQ, Answer(form, register, "\u0015"));
+                }
+            });
+            form.checkDocTimer.Stop();
+            form.aSer.closePort();
+
+            Assert.Equal(new[] { "ECR Resp NAC:Δεν υπάρχει επικοινωνία με την ταμειακή." }, shown);
+            Assert.Equal(0, form.aSer.state);
+        }
+    }
+
+    [Fact]
+    public void ReplyFailingItsChecksumIsRefusedAndItsResendIsTaken()
+    {
+        using (Pty register = new Pty())
+        {
+            BrineRex.BrineRex form = new BrineRex.BrineRex();
+            form.aSer.portName = register.Path;
+            byte[] refused = null, taken = null;
+
+            var shown = MessageBoxes.Closed(() =>
+            {
+                Assert.True(form.aSer.InitPort());
+                // The test sale queues its line and sends it, as the button does.
+                typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(form.Controls["button1"], new object[] { EventArgs.Empty });
+                Assert.Equal(form.aSer.ENQ, register.Read());
+                Assert.EndsWith("\u0003", Encoding.ASCII.GetString(Answer(form, register, "\u0006")));
+                refused = Answer(form, register, "\u0006\u000206/00/00/99\u0003");
+                taken = Answer(form, register, "\u000200/00/00/73\u0003");
+            });
+            form.checkDocTimer.Stop();
+            form.aSer.closePort();
+
+            Assert.Empty(shown);
+            Assert.Equal(form.aSer.NAK, refused);
+            Assert.Equal(form.aSer.ACK, taken);
+        }
+    }
+
+    /// <summary>Writes bytes as the register and raises the driver's serial event until the
+    /// driver writes back; returns what it wrote, empty after two seconds of nothing.</summary>
+    private static byte[] Answer(BrineRex.BrineRex form, Pty register, string bytes)
+    {
+        register.Write(Encoding.ASCII.GetBytes(bytes));
+        byte[] written = new byte[0];
+        for (int tries = 0; tries < 100 && written.Length == 0; tries++)
+        {
+            SerialEventLauncher.Raise(form.aSer);
+            written = register.Read(20);
+        }
+        return written;
     }
 }

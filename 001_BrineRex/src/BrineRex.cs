@@ -45,6 +45,8 @@ namespace BrineRex
         public byte[] SLSH = { 0x2f };
 
         private List<String> renbebexCommandLines = new List<String>();
+        // Documents whose lines are queued; their files go once the register has taken every line.
+        private List<String> docsSent = new List<String>();
         private List<String> fileContents = new List<String>();
 
         private static readonly byte[] SALT = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
@@ -83,10 +85,10 @@ namespace BrineRex
             checkDocTimer.Enabled = false;
             if (doc2Process.Count > 0)
             {
-                fileContents = readDocLines(doc2Process[0]).ToList();
+                fileContents = readDocLines(doc2Process[0])?.ToList();
                 if (fileContents != null)
                 {
-                    protocol = detectProtocol(fileContents[0]);
+                    protocol = detectProtocol(fileContents.FirstOrDefault() ?? "");
                     if (protocol == 0)
                     {
                         fileContents = fixSalesDescriptions(fileContents);
@@ -132,11 +134,23 @@ namespace BrineRex
                             }
                         }
                     }
-                    aSer.serNoRequested = false;
-                    aSer.dataPacket = renbebexCommandLines[0];
-                    aSer.sendDataToECR();
-                    File.Delete(doc2Process[0]);
-                    doc2Process.RemoveAt(0);
+                    docsSent.Add(doc2Process[0]);
+                    if (renbebexCommandLines.Count > 0)
+                    {
+                        aSer.serNoRequested = false;
+                        aSer.dataPacket = renbebexCommandLines[0];
+                        aSer.sendDataToECR();
+                    }
+                    else
+                    {
+                        checkDocTimer.Enabled = true;
+                    }
+                    lock (doc2Process) doc2Process.RemoveAt(0);
+                }
+                else
+                {
+                    // Still unreadable after the reader's tries: it is tried again on the next tick.
+                    checkDocTimer.Enabled = true;
                 }
             }
             else
@@ -533,6 +547,7 @@ namespace BrineRex
             doc2Process.Clear();
             fileContents.Clear();
             renbebexCommandLines.Clear();
+            docsSent.Clear();
             String[] allFiles = Directory.GetFiles(this.cform.inFolder, fileWatcherFilter);
             for (int i = 0; i < allFiles.Length; i++)
             {
@@ -624,7 +639,7 @@ namespace BrineRex
             }
             else
             {
-                doc2Process.Add(e.FullPath);
+                lock (doc2Process) doc2Process.Add(e.FullPath);
             }
         }
         private Boolean ignoreFile(string fName)
@@ -660,6 +675,8 @@ namespace BrineRex
                 }
                 else
                 {
+                    docsSent.ForEach(File.Delete);
+                    docsSent.Clear();
                     checkDocTimer.Enabled = true;
                 }
             }

@@ -74,6 +74,7 @@ namespace BrineRex
                 validBytes = false;
                 validByteCounter = 0;
                 state = 0;
+                retries = 0;
 
                 return true;
             }
@@ -109,7 +110,6 @@ namespace BrineRex
                 _serialPort.DiscardOutBuffer();
 
                 _serialPort.Write(dataArr, 0, noFBytes);
-                retries = 0;
                 return true;
             }
             catch
@@ -162,7 +162,12 @@ namespace BrineRex
                              sendDataToECR();
                              retries++;
                              if (retries > 10)
+                             {
+                                 // Given up: back to idle, and the next exchange counts its own retries.
+                                 state = 0;
+                                 retries = 0;
                                  renbebexForm.dataFinished(errorTx);
+                             }
                          }
 
                          break;
@@ -180,7 +185,12 @@ namespace BrineRex
                              sendPacket();
                              retries++;
                              if (retries > 10)
+                             {
+                                 // Given up: back to idle, and the next exchange counts its own retries.
+                                 state = 0;
+                                 retries = 0;
                                  renbebexForm.dataFinished(errorTx);
+                             }
                          }
                          else
                          {
@@ -197,6 +207,7 @@ namespace BrineRex
                      // Going back to idle before answering keeps later bytes out of the reply
                      // logic.
                      state = 0;
+                     retries = 0;
                      dataFinished();
                  }
              }
@@ -265,8 +276,14 @@ namespace BrineRex
             else
                 dataArr[0] = NAK[0];
 
-            // The payload is handed to the form whether ACK or NAK was sent.
+            // A payload answered with NAK is not handed to the form: the register sends the reply
+            // again, and it is awaited as before.
             sendDataToSerial(1);
+            if (dataArr[0] == NAK[0])
+            {
+                state = 2;
+                return;
+            }
 
             if (this.serNoRequested)
             {
