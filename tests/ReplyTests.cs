@@ -18,7 +18,7 @@ public class ReplyTests
             var shown = MessageBoxes.Closed(() =>
             {
                 driver.Start();
-                driver.PumpUntil(() => driver.Form.aSer.state == 1); // the first line's enquiry is out
+                driver.PumpUntil(() => driver.Form.doc2Process.Count == 0); // taken, and its first line sent
                 driver.Form.dataFinished("1A/00/00/");
                 driver.PumpUntil(() => driver.Journal.Length == 2);
             });
