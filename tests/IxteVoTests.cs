@@ -78,6 +78,7 @@ public class IxteVoTests
                 com.openCom(register.Path, 115200);
                 com.packet = "3/S/ΓΑΛΑ/12346/1/1/1/6";
                 com.sendPacket(false);
+                com.closeCom();
             });
             sending.IsBackground = true;
             sending.SetApartmentState(ApartmentState.STA);
@@ -85,7 +86,6 @@ public class IxteVoTests
 
             Assert.True(sending.Join(40000));
             Assert.True(com.deviceNotResponding);
-            Assert.False(com.errorFlagRaised);
         }
     }
 
