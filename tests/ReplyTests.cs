@@ -1,8 +1,5 @@
-using System;
 using System.IO;
-using System.Reflection;
 using System.Text;
-using System.Windows.Forms;
 using Xunit;
 
 public class ReplyTests
@@ -89,8 +86,7 @@ public class ReplyTests
             {
                 Assert.True(form.aSer.InitPort());
                 // The test sale queues its line and sends it, as the button does.
-                typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .Invoke(form.Controls["button1"], new object[] { EventArgs.Empty });
+                Driver.Click(form.Controls["button1"]);
                 Assert.Equal(form.aSer.ENQ, register.Read());
                 Assert.EndsWith("\u0003", Encoding.ASCII.GetString(Answer(form, register, "\u0006")));
                 refused = Answer(form, register, "\u0006\u000206/00/00/99\u0003");

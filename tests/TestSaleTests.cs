@@ -1,6 +1,3 @@
-using System;
-using System.Reflection;
-using System.Windows.Forms;
 using Xunit;
 
 public class TestSaleTests
@@ -13,12 +10,9 @@ public class TestSaleTests
             var shown = MessageBoxes.Closed(() =>
             {
                 driver.Start();
-                // The form is never shown here, so its button is clicked as the designer wired it.
-                MethodInfo onClick = typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic);
-                Control button = driver.Form.Controls["button1"];
-                onClick.Invoke(button, new object[] { EventArgs.Empty });
+                Driver.Click(driver.Form.Controls["button1"]);
                 driver.PumpUntil(() => driver.Journal.Length == 1 && driver.Form.aSer.state == 0);
-                onClick.Invoke(button, new object[] { EventArgs.Empty });
+                Driver.Click(driver.Form.Controls["button1"]);
                 driver.PumpUntil(() => driver.Journal.Length == 2 && driver.Form.aSer.state == 0);
             });
 
