@@ -51,8 +51,6 @@ namespace BrineRex
 
         private static readonly byte[] SALT = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
 
-        private string rbsCommand = "";
-
         private Encoding iso_8859_7 = Encoding.GetEncoding("iso-8859-7");
         private Encoding utf8 = Encoding.UTF8;
         private Encoding windows_1253 = Encoding.GetEncoding("windows-1253");
@@ -125,8 +123,7 @@ namespace BrineRex
 
                             if (protocol == 0)
                             {
-                                rbsCommand = processRBS(lStr);
-                                renbebexCommandLines.Add(rbsCommand);
+                                renbebexCommandLines.Add(processRBS(lStr));
                             }
                             else
                             {
@@ -214,15 +211,13 @@ namespace BrineRex
         public String processRBS(String lStr)
         {
             String returnStr = "";
-            String loopStr = lStr;
             string[] renbebexLines;
             int renbebexLinesCount;
 
-            renbebexLines = loopStr.Split('/');
+            renbebexLines = lStr.Split('/');
             renbebexLinesCount = renbebexLines.Length;
 
-            string renbebexLine0 = renbebexLines[0];
-            switch (renbebexLine0)
+            switch (renbebexLines[0])
             {
                 case "SL":
                     returnStr = "3/S/" + renbebexLines[1] + '/' + renbebexLines[2] + '/' + renbebexLines[3] + '/' + renbebexLines[4] + '/' + renbebexLines[5] + '/' + renbebexLines[6] + '/';
@@ -322,11 +317,10 @@ namespace BrineRex
         public String processMicromedia(String lStr)
         {
             String returnStr = "";
-            String loopStr = lStr;
             string[] renbebexLines;
             int renbebexLinesCount;
 
-            renbebexLines = loopStr.Split('^');
+            renbebexLines = lStr.Split('^');
             renbebexLinesCount = renbebexLines.Length;
 
             switch (renbebexLines[0])
@@ -391,10 +385,9 @@ namespace BrineRex
         public short detectProtocol(String datStr)
         {
             short returnValue = 0;
-            string renbebexLine0 = datStr;
             string[] renbebexLines;
 
-            renbebexLines = renbebexLine0.Split('^');
+            renbebexLines = datStr.Split('^');
             if (renbebexLines.Length > 0)
             {
                 if (renbebexLines[0].Length == 1)
@@ -566,7 +559,6 @@ namespace BrineRex
         private void button1_Click(object sender, EventArgs e)
         {
 
-            ASCIIEncoding aE = new ASCIIEncoding();
             string lStr = "3/S/ΠΑΤΑΤΕΣ" + this.saleCounter.ToString().Trim() + "/12345/2/1/1/6/";
             renbebexCommandLines.Add(lStr);
             aSer.serNoRequested = false;
@@ -658,7 +650,7 @@ namespace BrineRex
 
         public void dataFinished(String reply)
         {
-            String[] receivedStatus = new String[15];
+            String[] receivedStatus;
             int receivedStatusCode;
 
             receivedStatus = reply.Split('/');
