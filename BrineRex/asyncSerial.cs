@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Text;
 using System.IO.Ports;
 
@@ -45,8 +44,8 @@ namespace BrineRex
         /// 0 is idle, 1 means ENQ was sent and ACK or NAK is awaited, and 2 means the packet was
         /// sent and the reply is awaited. Incoming bytes are ignored in any other state.
         /// </summary>
-        public int state = 00;
-        public int retries = 00;
+        public int state = 0;
+        public int retries = 0;
 
         public asyncSerial(BrineRex renbebexF)
         {
@@ -262,7 +261,7 @@ namespace BrineRex
         {
             int payloadLength = Math.Max(validByteCounter - 2, 0);
             byte[] calcBytes = new byte[payloadLength];
-            int i = 00;
+            int i = 0;
             for (i = 0; i < payloadLength; i++)
             {
                 calcBytes[i] = recieveArr[i];
@@ -308,12 +307,12 @@ namespace BrineRex
 
             dataArr = new byte[arrLength];
             dataArr[0] = STX[0];
-            int i = 00;
+            int i = 0;
             for (i = 0; i < dPacket.Length; i++)
             {
                 dataArr[i + 1] = dPacket[i];
             }
-            dataArr[i + 1] = checkSumB[00];
+            dataArr[i + 1] = checkSumB[0];
             dataArr[i + 2] = checkSumB[1];
             dataArr[i + 3] = ETX[0];
             
@@ -326,13 +325,10 @@ namespace BrineRex
         /// </summary>
         private byte[] checkSum(byte[] dataArr)
         {
-            uint checkSum = 00;
-            int arrLen = dataArr.Count();
-            int j = 00;
+            uint checkSum = 0;
             foreach (byte i in dataArr)
             {
                 checkSum += i;
-                j++;
                 checkSum %= 256;
             }
 
