@@ -112,12 +112,12 @@ namespace BrineRex
             int  bytesRead=0;
             //determine the number of bytes in the SerialPorts buffer
             packetrepl = new byte[2048];
-            DateTime t3 = DateTime.Now;
+            DateTime startTime = DateTime.Now;
             try
             {
                 while (true)
                 {
-                    if ((DateTime.Now - t3).TotalMilliseconds > waitMili)
+                    if ((DateTime.Now - startTime).TotalMilliseconds > waitMili)
                     {
                         return EOS[0];
                     }
@@ -179,12 +179,12 @@ namespace BrineRex
             }
             int totalBytes = 0;
             int bytesRead = 0;
-            DateTime t3 = DateTime.Now;
+            DateTime startTime = DateTime.Now;
             try
             {
                 while (true)
                 {
-                    if ((DateTime.Now - t3).TotalMilliseconds > waitMili)
+                    if ((DateTime.Now - startTime).TotalMilliseconds > waitMili)
                     {
                         return false;
                     }
@@ -242,18 +242,18 @@ namespace BrineRex
         /// <summary>
         /// True when the buffer holds an STX and an ETX anywhere, in either order.
         /// </summary>
-        private bool checkValidPacket(byte[] tmp)
+        private bool checkValidPacket(byte[] buffer)
         {
             bool validSTX = false;
             bool validETX = false;
-            for (int i = 0; i < tmp.Length; i++)
+            for (int i = 0; i < buffer.Length; i++)
             {
 
-                if (tmp[i] == STX[0])
+                if (buffer[i] == STX[0])
                 {
                     validSTX = true;
                 }
-                if (tmp[i] == ETX[0])
+                if (buffer[i] == ETX[0])
                 {
                     validETX = true;
                 }
@@ -271,35 +271,35 @@ namespace BrineRex
         /// Copies bytes after the first STX up to the first ETX into dataArr, skipping further STX.
         /// dataCounter becomes their count and a zero follows them.
         /// </summary>
-        private bool getValidPacket(byte[] tmp)
+        private bool getValidPacket(byte[] buffer)
         {
             dataCounter = 0;
             bool validS = false;
             bool validE = false;
-            for (int i = 0; i < tmp.Length; i++)
+            for (int i = 0; i < buffer.Length; i++)
             {
 
-                if (tmp[i] == STX[0])
+                if (buffer[i] == STX[0])
                 {
                     validS = true;
                     continue;
                 }
                 if (validS)
                 {
-                    if (tmp[i] != ETX[0])
+                    if (buffer[i] != ETX[0])
                     {
-                        dataArr[dataCounter] = tmp[i];
+                        dataArr[dataCounter] = buffer[i];
                         dataCounter++;
                     }
                 }
-                if (tmp[i] == ETX[0])
+                if (buffer[i] == ETX[0])
                 {
                     validE = true;
                     dataArr[dataCounter] = EOS[0];
                     break;
                 }
             }
-            return (validE);
+            return validE;
         }
         /// <summary>
         /// Sums indices 0 to dataCounter - 3 modulo 256, then takes modulo 100 as two ASCII digits.
@@ -321,7 +321,7 @@ namespace BrineRex
             }
             tmpCRC = tmpCRC % 100;
             string tCRC = tmpCRC.ToString().Trim();
-            if ((tCRC).Length == 1)
+            if (tCRC.Length == 1)
             {
                 tCRC = "0" + tCRC;
             }
