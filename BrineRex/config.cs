@@ -136,7 +136,7 @@ namespace BrineRex
             this.txtVatA.Name = "txtVatA";
             this.txtVatA.Size = new System.Drawing.Size(69, 20);
             this.txtVatA.TabIndex = 5;
-            this.txtVatA.Leave += new System.EventHandler(this.txtVat1_Leave);
+            this.txtVatA.Leave += new System.EventHandler(this.txtVatA_Leave);
             // 
             // label4
             // 
@@ -287,15 +287,15 @@ namespace BrineRex
 
         }
         #endregion
-        #region innit functions
+        #region init functions
         /// <summary>
         /// setDefaults fills and preselects the lists before setUI runs, so compPort and baudRate
         /// are non-null afterwards.
         /// </summary>
-        public config(BrineRex ehf)
+        public config(BrineRex renbebexF)
         {
             InitializeComponent();
-            renbebexForm = ehf;
+            renbebexForm = renbebexF;
             setDefaults();
         }
         /// <summary>
@@ -450,7 +450,7 @@ namespace BrineRex
         }
         #endregion
         #region changed values
-        private void txtVat1_Leave(object sender, EventArgs e)
+        private void txtVatA_Leave(object sender, EventArgs e)
         {
             try
             {
@@ -517,7 +517,7 @@ namespace BrineRex
             if(!String.IsNullOrWhiteSpace(fD.SelectedPath))
             {
                 inFolder = fD.SelectedPath;
-                txtInPath.Text = inFolder.ToString();
+                txtInPath.Text = inFolder;
             }            
         }
         #endregion
