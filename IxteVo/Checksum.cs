@@ -17,11 +17,10 @@ namespace IxteVo
 
             Encoding greek = Encoding.GetEncoding("windows-1253");
             Byte[] data = greek.GetBytes(packet);
-            Byte[] convertedData = Encoding.Convert(Encoding.GetEncoding("windows-1253"), greek, data);
 
             for (i = 0; i < packet.Length; i++)
             {
-                checksum += convertedData[i];
+                checksum += data[i];
             }
             // The byte sum wraps at 256 before this step, so the result is always 00 to 99; for
             // example a sum of 307 wraps to 51, and 51 % 100 gives "51".
@@ -39,13 +38,12 @@ namespace IxteVo
 
             Encoding greek = Encoding.GetEncoding("windows-1253");
             Byte[] data = greek.GetBytes(packet);
-            Byte[] convertedData = Encoding.Convert(Encoding.GetEncoding("windows-1253"), greek, data);
 
             // The last two characters of a received packet are excluded from the sum, so an input
             // shorter than two characters adds nothing and yields "00".
             for (i = 0; i < packet.Length - 2; i++)
             {
-                checksum += convertedData[i];
+                checksum += data[i];
             }
             checksum = (byte)(checksum % 100);
             if (checksum < 10)

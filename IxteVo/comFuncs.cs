@@ -96,10 +96,9 @@ namespace IxteVo
                 toSend = packet + "/";
                 Encoding greek = Encoding.GetEncoding("windows-1253");
                 Byte[] data = greek.GetBytes(toSend);
-                Byte[] convertedData = Encoding.Convert(Encoding.GetEncoding("windows-1253"), greek, data);
-                String test = greek.GetString(convertedData);
+                String sentText = greek.GetString(data);
                 checkSum sm = new checkSum();
-                chksm = sm.calcChecksumSend(test);
+                chksm = sm.calcChecksumSend(sentText);
                     
                 //send ENQ
                 serialPort.Write(enq, 0, 1);
@@ -109,16 +108,13 @@ namespace IxteVo
                 if (deviceNotResponding == false)
                 {
                     serialPort.Write(stx, 0, 1);
-                    serialPort.Write(convertedData, 0, convertedData.Length);
+                    serialPort.Write(data, 0, data.Length);
                     serialPort.Write(chksm);
                     serialPort.Write(etx, 0, 1);
-                    if (silent == true)
-                        receivePacket(true);
-                    else
-                        receivePacket(false);
+                    receivePacket(silent);
                     // Stored as raw bytes, already ending in "/", so resendLastCommand can resend
                     // it without rebuilding.
-                    lastCommand = convertedData;
+                    lastCommand = data;
                     packet = string.Empty;
                     Application.DoEvents();
                     System.Threading.Thread.Sleep(10);
@@ -144,7 +140,7 @@ namespace IxteVo
         {
             Boolean crcFlag = false;
             Boolean ackReceived = false;
-            string readed = "";
+            string received = "";
             int tries = 0;
             try
             {
@@ -157,18 +153,18 @@ namespace IxteVo
                     inData += serialPort.BytesToRead > 0 ? serialPort.ReadExisting() : "";
                     Application.DoEvents();
 
-                    // The whole of inData is rescanned on every pass, so readed can hold the same
-                    // characters more than once; parseData splits inData, not readed.
+                    // The whole of inData is rescanned on every pass, so received can hold the same
+                    // characters more than once; parseData splits inData, not received.
                     foreach (var x in inData)
                     {
-                        if ((byte)x == 0x02)
+                        if ((byte)x == stx[0])
                         {
                         }
-                        else if ((byte)x == 0x06)
+                        else if ((byte)x == ack[0])
                         {
                             ackReceived = true;
                         }
-                        else if ((byte)x == 0x03)
+                        else if ((byte)x == etx[0])
                         {
                             crcFlag = true;
                             // The device's reply is acknowledged as soon as ETX is seen, before
@@ -178,14 +174,13 @@ namespace IxteVo
                         }
                         else
                         {
-                            char ch = (char)x;
-                            readed = readed.Insert(readed.Length, ch.ToString());
+                            received = received.Insert(received.Length, x.ToString());
                         }
                     }
 
                     checkSum cm = new checkSum();
-                    string s = cm.calcChecksumReceive(readed);
-                    line = readed.Split('/');
+                    string s = cm.calcChecksumReceive(received);
+                    line = received.Split('/');
 
                     func = null;
                     Application.DoEvents();
@@ -200,10 +195,7 @@ namespace IxteVo
                 }
                 while ((ackReceived == true) & (crcFlag == false));
 
-                if (silent == true)
-                    parseData(true);
-                else
-                    parseData(false);
+                parseData(silent);
                 crcFlag = false;
                 ackReceived = false;
             }
@@ -263,7 +255,7 @@ namespace IxteVo
                     inData = serialPort.BytesToRead > 0 ? serialPort.ReadExisting() : "";
                     foreach (var x in inData)
                     {
-                        if ((byte)x == 0x06)
+                        if ((byte)x == ack[0])
                         {
                             ackReceived = true;
                             break;
